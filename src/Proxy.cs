@@ -66,7 +66,9 @@ namespace Autodesk.SubassemblyComposer.CivilRuntime {
         InitializeCorridorState();
 
       if (_SACRuntimeFilesStatus == SACRuntimeFilesStatus.NotFound) {
+        _recordErrorMethod.Invoke(_corridorState, new object[] { _corridorError_None, _corridorErrorLevel_Severe, "Subassembly.CivilRuntime.dll is not found.", "Shoulder_with_CrashBarrier", true });
       } else if (_SACRuntimeFilesStatus == SACRuntimeFilesStatus.OutDated) {
+        _recordErrorMethod.Invoke(_corridorState, new object[] { _corridorError_None, _corridorErrorLevel_Severe, "Subassembly.CivilRuntime.dll is out of date.", "Shoulder_with_CrashBarrier", true });
       }
     }
 
